@@ -1,0 +1,9 @@
+using System;
+using System.Windows.Forms;
+
+namespace L2Launcher {
+    internal static class Program {
+        [STAThread]
+        private static void Main(){ Application.Run(new LauncherForm()); }
+    }
+}
