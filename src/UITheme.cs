@@ -248,7 +248,7 @@ namespace L2Launcher {
         }
         protected override void OnPaint(PaintEventArgs e){
             var g = e.Graphics;
-            g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.ClearTypeGridFit;
+            g.TextRenderingHint = TextRenderingHint.ClearTypeGridFit;
             // Line height follows the current font, so hit testing uses the height from the last
             // paint.
             if (Font != null) _lineHeight = Font.Height;
