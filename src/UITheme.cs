@@ -258,20 +258,20 @@ namespace L2Launcher {
             int selA = Math.Min(_selStart,_selEnd), selB = Math.Max(_selStart,_selEnd);
             for (int i = _offset; i < _lines.Length && i < _offset + vis; i++){
                 if (_selStart >= 0 && i>=selA && i<=selB)
-                    using (var sb = new SolidBrush(Color.FromArgb(60, 205,182,127)))
+                    using (var sb = new SolidBrush(Color.FromArgb(60, Theme.Gold)))
                         g.FillRectangle(sb, 7, y, textW + 6, _lineHeight);
                 string line = _lines[i];
                 // Lines with a dash at index 2 or starting with four dashes are drawn in gold.
                 Color c = (line.Length>0 && (line.IndexOf('-')==2 || line.StartsWith("----"))) ? Theme.Gold : Theme.Text;
                 using (var br = new SolidBrush(c))
-                    g.DrawString(line, Font, br, new RectangleF(10, y, textW, _lineHeight+2));
+                    g.DrawString(line, Font, br, new RectangleF(Pad, y, textW, _lineHeight+2));
                 y += _lineHeight;
             }
             // scrollbar (only if scrollable)
             int max = MaxOffset();
             if (max > 0){
                 int x = Width - Pad - BarWidth, top = Pad, barH = Height - 20;
-                using (var track = new SolidBrush(Color.FromArgb(70, 64, 58, 46)))
+                using (var track = new SolidBrush(Color.FromArgb(70, Theme.Line)))
                     g.FillRectangle(track, x, top, BarWidth, barH);
                 // Thumb size is proportional to the visible share but at least 24 px; e.g. barH
                 // 200, 10 of 40 lines visible gives 50 px.
